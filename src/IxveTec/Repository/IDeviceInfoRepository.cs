@@ -1,0 +1,12 @@
+namespace IxveTec.Repository
+{
+    using DORDEBEXWCS_Core.BaseRepository;
+    using IxveTec.Models;
+
+    public class DeviceInfoRepository : RepositoryBase<Dt_DeviceInfo>, IDeviceInfoRepository
+    {
+        public DeviceInfoRepository(IUnitOfWorkManage unitOfWorkManage) : base(unitOfWorkManage)
+        {
+        }
+    }
+}

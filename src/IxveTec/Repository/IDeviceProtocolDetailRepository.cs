@@ -1,0 +1,12 @@
+namespace IxveTec.Repository
+{
+    using DORDEBEXWCS_Core.BaseRepository;
+    using IxveTec.Models;
+
+    public class DeviceProtocolDetailRepository : RepositoryBase<Dt_DeviceProtocolDetail>, IDeviceProtocolDetailRepository
+    {
+        public DeviceProtocolDetailRepository(IUnitOfWorkManage unitOfWorkManage) : base(unitOfWorkManage)
+        {
+        }
+    }
+}

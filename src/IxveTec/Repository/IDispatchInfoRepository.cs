@@ -1,0 +1,12 @@
+namespace IxveTec.Repository
+{
+    using DORDEBEXWCS_Core.BaseRepository;
+    using IxveTec.Models;
+
+    public class DispatchInfoRepository : RepositoryBase<Dt_DispatchInfo>, IDispatchInfoRepository
+    {
+        public DispatchInfoRepository(IUnitOfWorkManage unitOfWorkManage) : base(unitOfWorkManage)
+        {
+        }
+    }
+}
