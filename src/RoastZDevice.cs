@@ -1,7 +1,7 @@
 using HslCommunication;
-using TORVOBEX_Communicator;
+using DORDEBEXWCS_Communicator;
 using System.ComponentModel;
-using TORVOBEX_Communicator;
+using DORDEBEXWCS_Communicator;
 using IxveTec.ConveyorLine.Enum;
 using IxveTec.DTO;
 using Quartz.Util;
@@ -134,6 +134,10 @@ namespace IxveTec
                 throw new Exception("写入数据错误,未在协议信息里面找到参数" + @enum.ToString());
             }
         }
+        public void Heartbeat()
+        {
+        }
+
         public bool IsOccupied(string deviceChildCode)
         {
             if (Communicator.IsConnected)

@@ -1,4 +1,4 @@
-using TORVOBEX_Communicator;
+using DORDEBEXWCS_Communicator;
 using IxveTec.ConveyorLine.Enum;
 using IxveTec.DTO;
 

@@ -12,7 +12,7 @@ namespace IxveTec
         public static List<IDevice> Devices = new List<IDevice>();
         public Storage()
         {
-            Pro_Devices = new List<IDevice>();
+            Pro_Devices = Devices;
         }
         public IDevice GetDevice(string deviceCode)
         {

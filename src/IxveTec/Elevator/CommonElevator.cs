@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using TORVOBEX_Communicator;
+using DORDEBEXWCS_Communicator;
 using IxveTec.DTO;
 using HslCommunication;
 using System.Threading;

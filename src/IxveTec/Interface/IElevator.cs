@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using HslCommunication;
-using TORVOBEX_Communicator;
+using DORDEBEXWCS_Communicator;
 using IxveTec.DTO;
 
 namespace IxveTec

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using TORVOBEX_Communicator;
+using DORDEBEXWCS_Communicator;
 using IxveTec.DTO;
 
 namespace IxveTec

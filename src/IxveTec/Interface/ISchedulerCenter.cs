@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using TORVOBEX_Core;
+using DORDEBEXWCS_Core;
 using IxveTec.DTO;
 
 namespace IxveTec

@@ -40,6 +40,7 @@ namespace IxveTec.QuartzExtensions
 
         public async Task StartAsync(CancellationToken cancellationToken)
         {
+            await _schedulerCenter.StartScheduleAsync();
             await _quartzNetExtension.StartAsync();
         }
 

@@ -1,5 +1,4 @@
 using IxveTec.DTO;
-using IxveTec.Dtos;
 using IxveTec.Models;
 using IxveTec.Repository;
 using System;

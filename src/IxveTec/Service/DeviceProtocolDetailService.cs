@@ -4,7 +4,6 @@ using DORDEBEXWCS_Core.BaseProvider;
 using DORDEBEXWCS_Core.BaseRepository;
 using DORDEBEXWCS_Core.BaseServices;
 using IxveTec.DTO;
-using IxveTec.Dtos;
 using IxveTec.Models;
 using IxveTec.Repository;
 using AutoMapper;

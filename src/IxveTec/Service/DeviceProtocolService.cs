@@ -1,4 +1,3 @@
-using IxveTec.Dtos;
 using IxveTec.Models;
 using IxveTec.Repository;
 using System;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DORDEBEXWCS_Core.BaseServices;
 using IxveTec.DTO;
-using IxveTec.IService;
 using IxveTec.Models;
 using IxveTec.Repository;
 using DORDEBEXWCS_Core.BaseRepository;

@@ -3,7 +3,6 @@ using IxveTec.Repository;
 using DORDEBEXWCS_Core.BaseServices;
 using SqlSugar;
 using System.Collections.Generic;
-using DORDEBEXWCS_Core.Const;
 using DORDEBEXWCS_Core.Helper;
 using DORDEBEXWCS_Core.Enums;
 using System;
