@@ -29,7 +29,8 @@ namespace IxveTec.Tests
             var device = (SerialPortDevice)_fixture.Get<Storage>().GetDevice("SP01");
             Assert.Equal("串口设备", device.DeviceName);
             device.Dispose();
-            Assert.True(new BaseSerialPortCommunicator(port, 9600, "重新打开").Connect());
+            using var reopened = new BaseSerialPortCommunicator(port, 9600, "重新打开");
+            Assert.True(reopened.Connect());
             Assert.False(new BaseSerialPortCommunicator(port + "X", 9600, "不存在").Connect());
             Storage.Devices.Remove(device);
             socat.Kill();
