@@ -55,15 +55,15 @@ namespace DORDEBEXWCS_Communicator
             {
                 return Check(_client.Write(address, Convert.ToBoolean(value))).IsSuccess;
             }
-            byte[] bytes = new byte[typeCode == TypeCode.Byte ? 1 : typeCode == TypeCode.Int16 || typeCode == TypeCode.UInt16 ? 2 : 4];
+            byte[] bytes;
             switch (typeCode)
             {
-                case TypeCode.Byte: bytes[0] = Convert.ToByte(value); break;
-                case TypeCode.Int16: BinaryPrimitives.WriteInt16BigEndian(bytes, Convert.ToInt16(value)); break;
-                case TypeCode.UInt16: BinaryPrimitives.WriteUInt16BigEndian(bytes, Convert.ToUInt16(value)); break;
-                case TypeCode.Int32: BinaryPrimitives.WriteInt32BigEndian(bytes, Convert.ToInt32(value)); break;
-                case TypeCode.UInt32: BinaryPrimitives.WriteUInt32BigEndian(bytes, Convert.ToUInt32(value)); break;
-                case TypeCode.Single: BinaryPrimitives.WriteSingleBigEndian(bytes, Convert.ToSingle(value)); break;
+                case TypeCode.Byte: bytes = new[] { Convert.ToByte(value) }; break;
+                case TypeCode.Int16: BinaryPrimitives.WriteInt16BigEndian(bytes = new byte[2], Convert.ToInt16(value)); break;
+                case TypeCode.UInt16: BinaryPrimitives.WriteUInt16BigEndian(bytes = new byte[2], Convert.ToUInt16(value)); break;
+                case TypeCode.Int32: BinaryPrimitives.WriteInt32BigEndian(bytes = new byte[4], Convert.ToInt32(value)); break;
+                case TypeCode.UInt32: BinaryPrimitives.WriteUInt32BigEndian(bytes = new byte[4], Convert.ToUInt32(value)); break;
+                case TypeCode.Single: BinaryPrimitives.WriteSingleBigEndian(bytes = new byte[4], Convert.ToSingle(value)); break;
                 default: throw new NotSupportedException($"不支持写入的数据类型：{dataType}");
             }
             return Check(_client.Write(address, bytes)).IsSuccess;

@@ -117,11 +117,12 @@ namespace IxveTec.QuartzNet
         public async Task<WebResponseContent> PauseJob(DispatchInfoDTO sysSchedule)
         {
             var scheduler = await GetSchedulerAsync();
-            if (!await scheduler.CheckExists(GetJobKey(sysSchedule)))
+            JobKey jobKey = GetJobKey(sysSchedule);
+            if (!await scheduler.CheckExists(jobKey))
             {
                 return WebResponseContent.Instance.Error(string.Format(QuartzJobInfoMessage.PauseJobNotExist, sysSchedule.Name));
             }
-            await scheduler.PauseJob(GetJobKey(sysSchedule));
+            await scheduler.PauseJob(jobKey);
             return WebResponseContent.Instance.OK(string.Format(QuartzJobInfoMessage.PauseJobSuccess, sysSchedule.Name));
         }
 
@@ -130,11 +131,12 @@ namespace IxveTec.QuartzNet
             try
             {
                 var scheduler = await GetSchedulerAsync();
-                if (!await scheduler.CheckExists(GetJobKey(sysSchedule)))
+                JobKey jobKey = GetJobKey(sysSchedule);
+                if (!await scheduler.CheckExists(jobKey))
                 {
                     return WebResponseContent.Instance.Error(string.Format(QuartzJobInfoMessage.ResumeJobNotExist, sysSchedule.Name));
                 }
-                await scheduler.ResumeJob(GetJobKey(sysSchedule));
+                await scheduler.ResumeJob(jobKey);
                 return WebResponseContent.Instance.OK(string.Format(QuartzJobInfoMessage.ResumeJobSuccess, sysSchedule.Name));
             }
             catch (Exception ex)
@@ -155,9 +157,10 @@ namespace IxveTec.QuartzNet
             try
             {
                 var scheduler = await GetSchedulerAsync();
-                if (await scheduler.CheckExists(GetJobKey(tasksQz)))
+                JobKey jobKey = GetJobKey(tasksQz);
+                if (await scheduler.CheckExists(jobKey))
                 {
-                    await scheduler.TriggerJob(GetJobKey(tasksQz));
+                    await scheduler.TriggerJob(jobKey);
                 }
                 else
                 {
