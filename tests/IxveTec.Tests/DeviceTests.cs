@@ -57,6 +57,8 @@ namespace IxveTec.Tests
             Assert.Equal((short)7, car.GetValue<TestParam, short>(TestParam.Speed, "C2"));
             Assert.Equal("读取数据错误,未在协议信息里面找到参数Unknown", Assert.Throws<Exception>(() => car.GetValue<TestParam, short>(TestParam.Unknown, "C1")).Message);
             Assert.Equal("写入数据错误,未在协议信息里面找到参数Speed", Assert.Throws<Exception>(() => car.SetValue(TestParam.Speed, 1, "C9")).Message);
+            using var line = new CommonConveyorLine(Connect("SiemensS7"), new List<DeviceProDTO> { Pro("Speed", "Read", "DB5", 0, "int") }, new List<DeviceProtocolDetailDTO>(), "CL01", "输送线");
+            Assert.Equal("写入数据错误,未在协议信息里面找到参数Unknown", Assert.Throws<Exception>(() => line.SetValue(TestParam.Unknown, (short)5, "L1")).Message);
             car.Dispose();
         }
 

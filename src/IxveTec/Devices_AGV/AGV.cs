@@ -122,7 +122,7 @@ namespace IxveTec
             {
                 return Communicator.WriteObj(devicePro.DeviceProAddress, devicePro.DeviceDataType, value);
             }
-            throw new Exception("写入数据错误,未在协议信息里面找到参数" + value.ToString());
+            throw new Exception("写入数据错误,未在协议信息里面找到参数" + @enum.ToString());
         }
 
         public bool IsOccupied(string deviceChildCode)
