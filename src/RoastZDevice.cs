@@ -142,7 +142,7 @@ namespace IxveTec
         {
             if (Communicator.IsConnected)
             {
-                var resultDevicestatus = _deviceProDTOs.Where(x => x.DeviceProParamType == ConveyorLineStatus.IsOccupied.ToString()).ToList();
+                var resultDevicestatus = _deviceProDTOs.Where(x => x.DeviceProParamType == ConveyorLineStatus.IsOccupied.ToString() && x.DeviceChildCode == deviceChildCode).ToList();
                 if (resultDevicestatus.Count == 0)
                     throw new Exception();
                 for (int i = 0; i < resultDevicestatus.Count; i++)
@@ -150,12 +150,12 @@ namespace IxveTec
                     object readStatus = Communicator.ReadAsObj(resultDevicestatus[i].DeviceProAddress, resultDevicestatus[i].DeviceDataType);
                     if (_deviceProtocolDetailDTOs.FirstOrDefault(x => x.DeviceProParamName == resultDevicestatus[i].DeviceProParamName) == null)
                         throw new Exception();
-                    if (_deviceProtocolDetailDTOs.FirstOrDefault(x => x.DeviceProParamName == resultDevicestatus[i].DeviceProParamType && x.ProtocalDetailValue.Equals(readStatus.ToString())) != null)
+                    if (_deviceProtocolDetailDTOs.FirstOrDefault(x => x.DeviceProParamName == resultDevicestatus[i].DeviceProParamName && x.ProtocalDetailValue.Equals(readStatus.ToString())) != null)
                     {
                         return true;
                     }
                     else
-                        return false;
+                        continue;
                 }
             }
             return false;

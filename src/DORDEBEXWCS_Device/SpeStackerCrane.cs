@@ -125,15 +125,15 @@ namespace IxveTec
                     }
                     else
                     {
-                        DeviceProtocolDetailDTO? deviceProtocolDetail2 = _deviceProtocolDetailDTOs.FirstOrDefault(x => x.DeviceProParamName == devicePros[i].DeviceProParamType && x.ProtocalDetailValue.Equals(readStatus.ToString()));
+                        DeviceProtocolDetailDTO? deviceProtocolDetail2 = _deviceProtocolDetailDTOs.FirstOrDefault(x => x.DeviceProParamName == devicePros[i].DeviceProParamName && x.ProtocalDetailValue.Equals(readStatus.ToString()));
                         if (deviceProtocolDetail2 != null)
                         {
                             return Convert.ToInt32(readStatus);
                         }
                         else
                         {
-                            //返回一个非正数，用于后面判断
-                            return -1;
+                            //检查下一个协议，都未匹配时返回一个非正数，用于后面判断
+                            continue;
                         }
                     }
                 }

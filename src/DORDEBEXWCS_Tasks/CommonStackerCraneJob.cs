@@ -11,14 +11,13 @@ namespace DORDEBEXWCS_Tasks
     {
         public Task Execute(IJobExecutionContext context)
         {
-            ExecuteJob(context, () =>
+            return ExecuteJob(context, () =>
             {
                 CommonStackerCrane commonStackerCrane = (CommonStackerCrane)context.JobDetail.JobDataMap.Get("JobParams");
                 WriteInfo(commonStackerCrane.DeviceCode, $"【{DateTime.Now:yyyy-MM-dd HH:mm:ss}】设备状态：{commonStackerCrane.Status}，堆垛机状态：{commonStackerCrane.StackerCraneStatusDes}，" +
                     $"自动状态：{commonStackerCrane.StackerCraneAutoStatusDes}，工作状态：{commonStackerCrane.StackerCraneWorkStatusDes}，当前任务号：{commonStackerCrane.CurrentTaskNum}");
                 return Task.CompletedTask;
             });
-            return Task.CompletedTask;
         }
     }
 }

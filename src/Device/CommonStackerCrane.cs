@@ -6,6 +6,7 @@ using IxveTec.DTO;
 using IxveTec.StackerCrane;
 using IxveTec.StackerCrane.Enum;
 using System.Reflection;
+using DORDEBEXWCS_Core.LogHelper;
 
 namespace IxveTec
 {
@@ -266,12 +267,11 @@ namespace IxveTec
                 {
                     var readStatus = Communicator.ReadAsObj(devicePros[i].DeviceProAddress, devicePros[i].DeviceDataType);
                     var data = _deviceProtocolDetailDTOs.FirstOrDefault(x => x.DeviceProParamName == devicePros[i].DeviceProParamName) ?? throw new Exception();
-                    data = _deviceProtocolDetailDTOs.FirstOrDefault(x => x.DeviceProParamName == devicePros[i].DeviceProParamType && x.ProtocalDetailValue.Equals(readStatus.ToString()));
+                    data = _deviceProtocolDetailDTOs.FirstOrDefault(x => x.DeviceProParamName == devicePros[i].DeviceProParamName && x.ProtocalDetailValue.Equals(readStatus.ToString()));
                     if (data != null)
                     {
                         return data.ProtocolDetailType;
                     }
-                    return StackerCraneStatus.Unkonw.ToString();
                 }
             }
             return StackerCraneStatus.Unkonw.ToString();
@@ -341,11 +341,18 @@ namespace IxveTec
             {
                 return;
             }
+            _isChecked = true;
             Task.Run(() =>
             {
-                _isChecked = true;
                 try
                 {
+                    //先等堆垛机离开上一个任务的工作完成状态，再等待本次任务完成
+                    DateTime start = DateTime.Now;
+                    while (StackerCraneWorkStatusValue == StackerCraneWorkStatus.WorkCompleted)
+                    {
+                        if ((DateTime.Now - start).TotalMilliseconds > 60000) throw new Exception("等待堆垛机开始执行新任务超时");
+                        Thread.Sleep(500);
+                    }
                     var devicePro = _deviceProDTOs.FirstOrDefault(x => x.DeviceProParamName == "StackerCraneWorkStatus");
                     if (devicePro != null)
                     {
@@ -385,8 +392,9 @@ namespace IxveTec
                     }
 
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    QuartzLogger.WriteLogToFile($"Error_{_deviceCode}", $"【{DateTime.Now:yyyy-MM-dd HH:mm:ss}】堆垛机任务完成检测异常：{ex.Message}{Environment.NewLine}");
                 }
                 finally
                 {

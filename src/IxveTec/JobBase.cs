@@ -16,7 +16,7 @@ namespace IxveTec
         /// <summary>
         /// 写入执行日志
         /// </summary>
-        public async void ExecuteJob(IJobExecutionContext context, Func<Task> func)
+        public async Task ExecuteJob(IJobExecutionContext context, Func<Task> func)
         {
             StringBuilder stringBuilder = new StringBuilder();
             var taskId = context.JobDetail.Key.Name.ObjToInt();
@@ -29,13 +29,17 @@ namespace IxveTec
                 await func.Invoke();
                 stringBuilder.AppendLine($"【{System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")}】【执行成功】");
                 var x = context.JobDetail.JobDataMap;
-                stringBuilder.AppendLine(x.GetString("JobParams"));
+                stringBuilder.AppendLine(x.Get("JobParams")?.ToString());
+                WriteInfo(taskGroup, stringBuilder.ToString());
             }
             catch (System.Exception ex)
             {
-                JobExecutionException jobExecutionException = new JobExecutionException(ex) { RefireImmediately = true };
+                //失败时立即重新执行一次，再失败则等下次触发
+                JobExecutionException jobExecutionException = new JobExecutionException(ex) { RefireImmediately = context.RefireCount == 0 };
                 stringBuilder.AppendLine($"【{System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")}】【执行失败:{ex.Message}】");
                 stringBuilder.AppendLine($"【堆栈信息:{ex.StackTrace}】");
+                WriteError(taskGroup, stringBuilder.ToString());
+                throw jobExecutionException;
             }
         }
 

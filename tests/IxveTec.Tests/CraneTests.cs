@@ -1,4 +1,5 @@
 using IxveTec.DeviceBase;
+using IxveTec.DTO;
 using IxveTec.StackerCrane;
 using IxveTec.StackerCrane.Enum;
 using Xunit;
@@ -51,7 +52,25 @@ namespace IxveTec.Tests
             _fixture.Plc.Execute("WRITE DB1 8 0005");
             ProgramFixture.Until(() => completed.Count == 1, 5);
             Assert.Equal((9, 9), (completed[0], crane.LastTaskNum));
+
+            //上一个任务仍为工作完成时下发新任务，等新任务开始后再完成才触发
+            Thread.Sleep(300);
+            Assert.True(crane.SendCommand(new CraneCommand { TaskNum = 10 }));
+            Thread.Sleep(700);
+            Assert.Single(completed);
+            _fixture.Plc.Execute("WRITE DB1 0 0000000A000100010001");
+            Thread.Sleep(700);
+            _fixture.Plc.Execute("WRITE DB1 8 0005");
+            ProgramFixture.Until(() => completed.Count == 2, 5);
+            Assert.Equal(10, completed[1]);
             crane.StackerCraneTaskCompletedEventHandler -= handler;
+
+            //完成检测中的异常写入设备的异常日志
+            var badDetails = crane.DeviceProtocolDetailDTOs.Select(x => x.ProtocolDetailType == "WorkCompleted" ? new DeviceProtocolDetailDTO { DeviceProParamName = x.DeviceProParamName, ProtocolDetailType = x.ProtocolDetailType, ProtocalDetailValue = "完成" } : x).ToList();
+            var badCrane = new CommonStackerCrane(crane.Communicator, crane.DeviceProDTOs, badDetails, "SC97", "配置错误堆垛机");
+            int errors = ProgramFixture.ReadLog("Error_SC97").Split("堆垛机任务完成检测异常").Length;
+            Assert.True(badCrane.SendCommand(new CraneCommand { TaskNum = 11 }));
+            ProgramFixture.Until(() => ProgramFixture.ReadLog("Error_SC97").Split("堆垛机任务完成检测异常").Length > errors, 5);
         }
     }
 }

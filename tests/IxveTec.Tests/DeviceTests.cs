@@ -21,6 +21,16 @@ namespace IxveTec.Tests
         public string Code { get; set; }
     }
 
+    public class SignedCommand : DeviceCommand
+    {
+        public char Flag { get; set; }
+        public sbyte Step { get; set; }
+        public short Offset { get; set; }
+        public int Position { get; set; }
+        [DataLength(4)]
+        public string Name { get; set; }
+    }
+
     /// <summary>
     /// 设备类经通讯类读写 PLC 替身，通讯类按 QuartzNetExtension 的方式由类型名创建并连接
     /// </summary>
@@ -72,6 +82,12 @@ namespace IxveTec.Tests
             var read = line.ReadCustomer<TestCommand>("L1");
             Assert.Equal((0x0102, 5, "AB"), (read.TaskNum, read.Barcode, read.Code));
             Assert.False(line.SendCommand(new TestCommand(), "L9"));
+            //字符、有符号字节、负数与多字节字符串：长度按编码后的字节计，过长截断
+            Assert.True(line.SendCommand(new SignedCommand { Flag = 'A', Step = -2, Offset = -1, Position = -3, Name = "库" }, "L1"));
+            Assert.Equal("41" + "FE" + "FFFF" + "FFFFFFFD" + "0603E5BA9300", _plc.Execute("READ DB3 0 14"));
+            var signed = line.ReadCustomer<SignedCommand>("L1");
+            Assert.Equal(('A', (sbyte)-2, (short)-1, -3, "库"), (signed.Flag, signed.Step, signed.Offset, signed.Position, signed.Name));
+            Assert.Equal("0604" + "41424344", Convert.ToHexString(new SignedCommand { Name = "ABCDEFG" }.ToSource().Skip(8).ToArray()));
             line.Dispose();
 
             var melsecLine = new CommonConveyorLine(Connect("MelsecA1ENetCommunicator"), protocols, new List<DeviceProtocolDetailDTO>(), "CL02", "输送线");
@@ -97,6 +113,17 @@ namespace IxveTec.Tests
             var agv = new AGV(Connect("SiemensS7"), new List<DeviceProDTO> { Pro("Speed", "Read", "DB4", 0, "int") }, details, "AGV01", "AGV");
             Assert.Throws<Exception>(() => agv.IsOccupied("L1"));
             agv.Dispose();
+
+            //各子设备只看自己的占用信号，任一信号占用即为占用；明细按协议参数名匹配
+            var pros = new List<DeviceProDTO> { Pro("L1占用", "IsOccupied", "DB6", 0, "int", "L1"), Pro("L2占用1", "IsOccupied", "DB6", 2, "int", "L2"), Pro("L2占用2", "IsOccupied", "DB6", 4, "int", "L2") };
+            var byName = pros.Select(x => new DeviceProtocolDetailDTO { DeviceProParamName = x.DeviceProParamName, ProtocalDetailValue = "1", ProtocolDetailType = "IsOccupied" }).ToList();
+            _plc.Execute("WRITE DB6 0 000000000001");
+            foreach (var type in new[] { typeof(CommonConveyorLine), typeof(AGV), typeof(IxveTec.Elevator.CommonElevator), typeof(CommonRoast), typeof(CommonRoastZ) })
+            {
+                dynamic device = Activator.CreateInstance(type, Connect("SiemensS7"), pros, byName, "D01", type.Name);
+                Assert.Equal((false, true), ((bool)device.IsOccupied("L1"), (bool)device.IsOccupied("L2")));
+                device.Dispose();
+            }
         }
 
         [Fact]
@@ -121,9 +148,11 @@ namespace IxveTec.Tests
         {
             var details = new List<DeviceProtocolDetailDTO>
             {
-                new DeviceProtocolDetailDTO { DeviceProParamName = "StackerCraneWorkStatus", ProtocalDetailValue = "3", ProtocolDetailType = "Putting" }
+                new DeviceProtocolDetailDTO { DeviceProParamName = "StackerCraneWorkStatus", ProtocalDetailValue = "3", ProtocolDetailType = "Putting" },
+                new DeviceProtocolDetailDTO { DeviceProParamName = "备用工作状态", ProtocalDetailValue = "1", ProtocolDetailType = "PickUp" }
             };
-            var crane = new SpeStackerCrane(Connect("SiemensS7"), new List<DeviceProDTO> { Pro("StackerCraneWorkStatus", "StackerCraneWorkStatus", "DB1", 8, "int") }, details, "SC02", "堆垛机2");
+            //第一个协议的值未匹配时继续检查下一个协议
+            var crane = new SpeStackerCrane(Connect("SiemensS7"), new List<DeviceProDTO> { Pro("备用工作状态", "StackerCraneWorkStatus", "DB1", 10, "int"), Pro("StackerCraneWorkStatus", "StackerCraneWorkStatus", "DB1", 8, "int") }, details, "SC02", "堆垛机2");
             _plc.Execute("WRITE DB1 8 0003");
             Assert.Equal(StackerCrane.Enum.StackerCraneWorkStatus.Putting, crane.GetStackerCraneStatus<StackerCrane.Enum.StackerCraneWorkStatus>());
             _plc.Execute("WRITE DB1 8 0009");

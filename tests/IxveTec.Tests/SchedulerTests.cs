@@ -23,11 +23,13 @@ namespace IxveTec.Tests
                 JobParams = new CommonStackerCrane(crane.Communicator, crane.DeviceProDTOs, crane.DeviceProtocolDetailDTOs, "SC99", "测试堆垛机") };
             var scheduler = _fixture.Get<ISchedulerCenter>();
 
+            int runs = ProgramFixture.ReadLog("Info_Test").Split("【执行成功】").Length;
             Assert.Equal("【测试任务】调度计划添加到调度中心成功", (await scheduler.AddScheduleJobAsync(dispatch)).Message);
             var again = await scheduler.AddScheduleJobAsync(dispatch);
             Assert.False(again.Status);
             Assert.Contains("已经在执行", again.Message);
             ProgramFixture.Until(() => ProgramFixture.ReadLog("Info_SC99").Contains("设备状态"), 5);
+            ProgramFixture.Until(() => ProgramFixture.ReadLog("Info_Test").Split("【执行成功】").Length > runs, 5);
 
             Assert.True((await scheduler.PauseJob(dispatch)).Status);
             Assert.Equal("Paused", scheduler.GetTriggerState("99"));
@@ -43,6 +45,15 @@ namespace IxveTec.Tests
             ProgramFixture.Until(() => ProgramFixture.ReadLog("Info_SC99").Split("设备状态").Length == lines + 1, 5);
             Thread.Sleep(1500);
             Assert.Equal(lines + 1, ProgramFixture.ReadLog("Info_SC99").Split("设备状态").Length);
+
+            //执行失败写入异常日志，并立即重新执行一次
+            var failing = new DispatchInfoDTO { Id = 98, Name = "失败任务", JobGroup = "Test", AssemblyName = "DORDEBEXWCS_Tasks", ClassName = "CommonStackerCraneJob",
+                JobParams = new CommonStackerCrane(crane.Communicator, new List<DeviceProDTO>(), crane.DeviceProtocolDetailDTOs, "SC98", "无协议堆垛机") };
+            int failures = ProgramFixture.ReadLog("Error_Test").Split("【执行失败:未获取到协议信息】").Length;
+            Assert.True((await scheduler.ExecuteJobAsync(failing)).Status);
+            ProgramFixture.Until(() => ProgramFixture.ReadLog("Error_Test").Split("【执行失败:未获取到协议信息】").Length >= failures + 2, 5);
+            Thread.Sleep(500);
+            Assert.Equal(failures + 2, ProgramFixture.ReadLog("Error_Test").Split("【执行失败:未获取到协议信息】").Length);
 
             dispatch.ClassName = "NoSuchJob";
             Assert.StartsWith("调度计划添加异常：【测试任务】", (await scheduler.AddScheduleJobAsync(dispatch)).Message);

@@ -129,7 +129,7 @@ namespace IxveTec
         {
             if (Communicator.IsConnected)
             {
-                var devicePros = _deviceProDTOs.Where(x => x.DeviceProParamType == ConveyorLine.Enum.ConveyorLineStatus.IsOccupied.ToString()).ToList();
+                var devicePros = _deviceProDTOs.Where(x => x.DeviceProParamType == ConveyorLine.Enum.ConveyorLineStatus.IsOccupied.ToString() && x.DeviceChildCode == deviceChildCode).ToList();
                 if (devicePros.Count == 0)
                 {
                     throw new Exception();
@@ -142,11 +142,10 @@ namespace IxveTec
                     {
                         throw new Exception();
                     }
-                    if (_deviceProtocolDetailDTOs.FirstOrDefault(x => x.DeviceProParamName == devicePros[i].DeviceProParamType && x.ProtocalDetailValue.Equals(readStatus.ToString())) != null)
+                    if (_deviceProtocolDetailDTOs.FirstOrDefault(x => x.DeviceProParamName == devicePros[i].DeviceProParamName && x.ProtocalDetailValue.Equals(readStatus.ToString())) != null)
                     {
                         return true;
                     }
-                    return false;
                 }
             }
             return false;

@@ -226,7 +226,7 @@ namespace IxveTec.Elevator
         {
             if (Communicator.IsConnected)
             {
-                var devicePros = _deviceProDTOs.Where(x => x.DeviceProParamType == ConveyorLineStatus.IsOccupied.ToString()).ToList();
+                var devicePros = _deviceProDTOs.Where(x => x.DeviceProParamType == ConveyorLineStatus.IsOccupied.ToString() && x.DeviceChildCode == deviceChildCode).ToList();
                 if (devicePros.Count == 0) throw new Exception();
                 for (var i = 0; i < devicePros.Count; i++)
                 {
@@ -234,9 +234,9 @@ namespace IxveTec.Elevator
 
                     var enumType = _deviceProtocolDetailDTOs.FirstOrDefault(x => x.DeviceProParamName == devicePros[i].DeviceProParamName);
                     if (enumType == null) throw new Exception();
-                    if (_deviceProtocolDetailDTOs.FirstOrDefault(x => x.DeviceProParamName == devicePros[i].DeviceProParamType && x.ProtocalDetailValue.Equals(readStatus.ToString())) != null)
+                    if (_deviceProtocolDetailDTOs.FirstOrDefault(x => x.DeviceProParamName == devicePros[i].DeviceProParamName && x.ProtocalDetailValue.Equals(readStatus.ToString())) != null)
                         return true;
-                    else break;
+                    else continue;
                 }
             }
             return false;

@@ -57,7 +57,7 @@ namespace IxveTec.Seed
                                     SugarColumn sugarColumn = info.GetCustomAttribute<SugarColumn>();
                                     if (sugarColumn != null && sugarColumn.IsIgnore == false)
                                     {
-                                        item.Add(info.Name, data[i][info.Name]);
+                                        item.Add(info.Name, data[i].GetValueOrDefault(info.Name));
                                     }
                                 }
                                 list.Add(item);

@@ -32,7 +32,7 @@ namespace IxveTec.Service
                 {
                     return new WebResponseContent()
                     {
-                        Status = true,
+                        Status = false,
                         Message = "请选择上传的文件"
                     };
                 }

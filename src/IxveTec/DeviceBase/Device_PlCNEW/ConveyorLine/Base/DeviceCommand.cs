@@ -83,12 +83,12 @@ namespace IxveTec.DeviceBase
                 {
                     case TypeCode.Byte:
                     case TypeCode.SByte:
-                        property.SetValue(this, Content[position]);
+                        property.SetValue(this, type == TypeCode.SByte ? (object)(sbyte)Content[position] : Content[position]);
                         position += 1;
                         break;
                     case TypeCode.Char:
                         property.SetValue(this, (char)Content[position]);
-                        position += 2;
+                        position += 1;
                         break;
                     case TypeCode.Int16:
                         property.SetValue(this, byteTransform.TransInt16(Content, position));
@@ -149,7 +149,7 @@ namespace IxveTec.DeviceBase
                     case TypeCode.SByte:
                         if (val != null)
                         {
-                            bytes.Add((byte)val);
+                            bytes.Add(unchecked((byte)Convert.ToInt32(val)));
                         }
                         else
                         {
@@ -160,7 +160,7 @@ namespace IxveTec.DeviceBase
                     case TypeCode.UInt16:
                         if (val != null)
                         {
-                            var arr = BitConverter.GetBytes(Convert.ToUInt16(val));
+                            var arr = BitConverter.GetBytes(unchecked((ushort)Convert.ToInt32(val)));
                             Array.Reverse(arr);
                             bytes.AddRange(arr);
                         }
@@ -185,7 +185,7 @@ namespace IxveTec.DeviceBase
                     case TypeCode.UInt32:
                         if (val != null)
                         {
-                            var arr = BitConverter.GetBytes(Convert.ToUInt32(val));
+                            var arr = BitConverter.GetBytes(unchecked((uint)Convert.ToInt64(val)));
                             Array.Reverse(arr);
                             bytes.AddRange(arr);
                         }
@@ -198,13 +198,13 @@ namespace IxveTec.DeviceBase
                         if (val != null)
                         {
                             ushort length = CheckStringAttribute(property);
-                            var arr = Encoding.Default.GetBytes(val.ToString());
+                            var arr = Encoding.Default.GetBytes(val.ToString()).Take(length - 2).ToArray();
                             //__Length
                             bytes.Add(Convert.ToByte(length));
                             //Length
-                            bytes.Add(Convert.ToByte(val.ToString().Length));
+                            bytes.Add(Convert.ToByte(arr.Length));
                             bytes.AddRange(arr);
-                            for (int j = 0; j < (length - val.ToString().Length - 2); j++)
+                            for (int j = 0; j < (length - arr.Length - 2); j++)
                             {
                                 bytes.Add(0);
                             }
