@@ -154,8 +154,6 @@ namespace IxveTec
                     {
                         return true;
                     }
-                    else
-                        continue;
                 }
             }
             return false;

@@ -130,14 +130,10 @@ namespace IxveTec
                         {
                             return Convert.ToInt32(readStatus);
                         }
-                        else
-                        {
-                            //检查下一个协议，都未匹配时返回一个非正数，用于后面判断
-                            continue;
-                        }
                     }
                 }
             }
+            //都未匹配时返回一个非正数，用于后面判断
             return -1;
         }
 

@@ -236,7 +236,6 @@ namespace IxveTec.Elevator
                     if (enumType == null) throw new Exception();
                     if (_deviceProtocolDetailDTOs.FirstOrDefault(x => x.DeviceProParamName == devicePros[i].DeviceProParamName && x.ProtocalDetailValue.Equals(readStatus.ToString())) != null)
                         return true;
-                    else continue;
                 }
             }
             return false;
