@@ -24,7 +24,7 @@ namespace IxveTec.Tests
             string dir = Directory.CreateTempSubdirectory("ixvetec").FullName;
             WebRoot = Path.Combine(dir, "wwwroot");
             string seedDir = Directory.CreateDirectory(Path.Combine(WebRoot, "DORDEBEXWCS_DB.DBSeed.Json")).FullName;
-            foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "wwwroot", "DORDEBEXWCS_DB.DBSeed.Json")))
+            foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "wwwroot", "DORDEBEXWCS_DB.DBSeed.Json"), "*.json"))
             {
                 File.WriteAllText(Path.Combine(seedDir, Path.GetFileName(file)), File.ReadAllText(file).Replace("10102", Plc.Port.ToString()));
             }

@@ -14,7 +14,7 @@ namespace IxveTec.Seed
 {
     public class QuartzJobCreateDataTabel
     {
-        private static string SeedDataFolder = "DORDEBEXWCS_DB.DBSeed.Json/{0}.tsv";
+        private static string SeedDataFolder = "DORDEBEXWCS_DB.DBSeed.Json/{0}.json";
 
         public static async Task SeedAsync(DBContext dbContext, string WebRootPath)
         {
