@@ -27,7 +27,7 @@ namespace IxveTec
 
         public string DeviceName => _deviceName;
 
-        private bool _heartStatr = true;
+        private bool _heartStart = true;
         private bool _isConnected = true;
 
         public bool IsConnected => Communicator.IsConnected && _isConnected;
@@ -46,7 +46,7 @@ namespace IxveTec
         {
             Task.Run(() =>
             {
-                while (_heartStatr)
+                while (_heartStart)
                 {
                     try
                     {
@@ -161,7 +161,7 @@ namespace IxveTec
 
         public void Dispose()
         {
-            _heartStatr = false;
+            _heartStart = false;
             _communicator.Dispose();
             GC.SuppressFinalize(this);
         }

@@ -90,7 +90,7 @@ namespace IxveTec
         //连接状态
         private bool _isConnected = true;
         //心跳状态
-        private bool _heartStatr = true;
+        private bool _heartStart = true;
         #region 构造
         public SpeStackerCrane(BaseCommunicator communicator, List<DeviceProDTO> deviceProDTOs, List<DeviceProtocolDetailDTO> deviceProtocolDetailDTOs, string deviceCode, string deviceName)
         {
@@ -158,7 +158,7 @@ namespace IxveTec
         {
             Task.Run(() =>
             {
-                while (_heartStatr)
+                while (_heartStart)
                 {
                     try
                     {
@@ -204,7 +204,7 @@ namespace IxveTec
         public void Dispose()
         {
 
-            _heartStatr = false;
+            _heartStart = false;
             _communicator.Dispose();
             GC.SuppressFinalize(this);
         }

@@ -16,7 +16,7 @@ namespace IxveTec
         private readonly List<DeviceProDTO> _deviceProDTOs;
         private readonly List<DeviceProtocolDetailDTO> _deviceProtocolDetailDTOs;
         private BaseCommunicator _communicator;
-        private bool _heartStatr = true;
+        private bool _heartStart = true;
         private bool _isConnected = true;
         public BaseCommunicator Communicator
         {
@@ -281,7 +281,7 @@ namespace IxveTec
 
             Task.Run(() =>
             {
-                while (_heartStatr)
+                while (_heartStart)
                 {
                     try
                     {
@@ -429,7 +429,7 @@ namespace IxveTec
         }
         public void Dispose()
         {
-            _heartStatr = false;
+            _heartStart = false;
             _communicator.Dispose();
             GC.SuppressFinalize(this);
         }

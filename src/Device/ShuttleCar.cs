@@ -14,7 +14,7 @@ namespace IxveTec
         private readonly List<DeviceProDTO> _deviceProDTOs;
         private readonly List<DeviceProtocolDetailDTO> _deviceProtocolDetailDTOs;
         private readonly BaseCommunicator _communicator;
-        private bool _heartStatr = true;
+        private bool _heartStart = true;
         private bool _isConnected = true;
 
 
@@ -81,7 +81,7 @@ namespace IxveTec
 
             Task.Run(() =>
             {
-                while (_heartStatr)
+                while (_heartStart)
                 {
                     try
                     {
@@ -194,7 +194,7 @@ namespace IxveTec
         }
         public void Dispose()
         {
-            _heartStatr = false;
+            _heartStart = false;
             _communicator.Dispose();
             GC.SuppressFinalize(this);
         }

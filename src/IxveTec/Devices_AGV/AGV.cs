@@ -15,7 +15,7 @@ namespace IxveTec
         private readonly BaseCommunicator _communicator;
         private readonly List<DeviceProDTO> _deviceProDTOs;
         private readonly List<DeviceProtocolDetailDTO> _deviceProtocolDetailDTOs;
-        private bool _heartStatr = true;
+        private bool _heartStart = true;
         private bool _isConnected = true;
 
         public BaseCommunicator Communicator => _communicator;
@@ -43,7 +43,7 @@ namespace IxveTec
         {
             Task.Run(() =>
             {
-                while (_heartStatr)
+                while (_heartStart)
                 {
                     try
                     {
@@ -153,7 +153,7 @@ namespace IxveTec
 
         public void Dispose()
         {
-            _heartStatr = false;
+            _heartStart = false;
             _communicator.Dispose();
             GC.SuppressFinalize(this);
         }

@@ -50,7 +50,7 @@ namespace IxveTec.Elevator
         /// </summary>
         public bool IsConnected => Communicator.IsConnected && _isConnected;
 
-        private bool _heartStatr = true;
+        private bool _heartStart = true;
 
 
         private bool _isConnected = true;
@@ -75,7 +75,7 @@ namespace IxveTec.Elevator
         {
             Task.Run(() =>
             {
-                while (_heartStatr)
+                while (_heartStart)
                 {
                     try
                     {
@@ -246,7 +246,7 @@ namespace IxveTec.Elevator
 
         public void Dispose()
         {
-            _heartStatr = false;
+            _heartStart = false;
             _communicator.Dispose();
             System.GC.SuppressFinalize(this);
         }
