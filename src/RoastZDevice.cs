@@ -76,10 +76,10 @@ namespace IxveTec
         {
             if (!IsConnected)
                 throw new Exception("通讯连接错误，请检查网络");
-            var reslut = _deviceProDTOs.FirstOrDefault(x => x.DeviceProParamName == value.ToString() && x.DeviceChildCode == deviceChildCode);
-            if (reslut!=null)
+            var devicePro = _deviceProDTOs.FirstOrDefault(x => x.DeviceProParamName == value.ToString() && x.DeviceChildCode == deviceChildCode);
+            if (devicePro!=null)
             {
-                return (TResult)Communicator.ReadAsObj(reslut.DeviceProAddress, reslut.DeviceDataType);
+                return (TResult)Communicator.ReadAsObj(devicePro.DeviceProAddress, devicePro.DeviceDataType);
             }
             else
             {
@@ -94,12 +94,12 @@ namespace IxveTec
             {
                 if (!IsConnected)
                     throw new Exception("通讯连接错误，请检查网络");
-                var reslut = _deviceProDTOs.Where(x => x.DeviceProParamType == "DeviceCommand" && x.DeviceChildCode == deviceChildCode).OrderBy(x=>x.DeviceProOffset).FirstOrDefault();
-                if (reslut==null)
+                var devicePro = _deviceProDTOs.Where(x => x.DeviceProParamType == "DeviceCommand" && x.DeviceChildCode == deviceChildCode).OrderBy(x=>x.DeviceProOffset).FirstOrDefault();
+                if (devicePro==null)
                 {   
                     return false;
                 }
-                if (Communicator.WriteCustomer(reslut.DeviceProAddress, command))
+                if (Communicator.WriteCustomer(devicePro.DeviceProAddress, command))
                 {
                     return true;
                 }
@@ -112,22 +112,22 @@ namespace IxveTec
         {
             if (!IsConnected)
                 throw new Exception("通讯连接错误，请检查网络");
-            var reslut = _deviceProDTOs.Where(x => x.DeviceProParamType == "ReadDeviceCommand" && x.DeviceChildCode == deviceChildCode).OrderBy(x => x.DeviceProOffset).FirstOrDefault();
-            if (reslut == null)
+            var devicePro = _deviceProDTOs.Where(x => x.DeviceProParamType == "ReadDeviceCommand" && x.DeviceChildCode == deviceChildCode).OrderBy(x => x.DeviceProOffset).FirstOrDefault();
+            if (devicePro == null)
             {
                 throw new Exception("未找到协议信息");
             }
-            return Communicator.ReadCustomer<T>(reslut.DeviceProAddress);
+            return Communicator.ReadCustomer<T>(devicePro.DeviceProAddress);
         }
 
         public bool SetValue<TEnum, TValue>(TEnum @enum, TValue value, string deviceChildCode) where TEnum : Enum
         {
             if (!IsConnected)
                 throw new Exception("通讯连接错误，请检查网络");
-            var reslut = _deviceProDTOs.FirstOrDefault(x => x.DeviceProParamName == @enum.ToString() && x.DeviceChildCode == deviceChildCode);
-            if (reslut != null)
+            var devicePro = _deviceProDTOs.FirstOrDefault(x => x.DeviceProParamName == @enum.ToString() && x.DeviceChildCode == deviceChildCode);
+            if (devicePro != null)
             {
-                return Communicator.WriteObj(reslut.DeviceProAddress, reslut.DeviceDataType, value);
+                return Communicator.WriteObj(devicePro.DeviceProAddress, devicePro.DeviceDataType, value);
             }
             else
             {
