@@ -47,8 +47,8 @@ namespace IxveTec.QuartzNet
                         {
                             var assembly = Assembly.Load(nameof(DORDEBEXWCS_Communicator));
                             var type = assembly.GetType($"{nameof(DORDEBEXWCS_Communicator)}.{x.DevicePlcType}");
-                            var obj = Activator.CreateInstance(type,x.DeviceIp,x.DevicePort,x.DeviceName);
-                            var isConnect = (bool?)type.InvokeMember("Connect", BindingFlags.InvokeMethod, null, obj,new object[] {});
+                            var communicator = Activator.CreateInstance(type,x.DeviceIp,x.DevicePort,x.DeviceName);
+                            var isConnect = (bool?)type.InvokeMember("Connect", BindingFlags.InvokeMethod, null, communicator,new object[] {});
                             if ((bool)isConnect)//链接成功
                             {
                                 ConsoleHelper.WriteSuccessLine($"{type.Name}{x.DeviceCode}连接成功", ConsoleColor.Green);
@@ -59,7 +59,7 @@ namespace IxveTec.QuartzNet
                             }
 
                             //获取该设备的读写参数列表
-                            var deviceProDTODTOs = x.ProtocolList.Select(d => new DeviceProDTO()
+                            var deviceProDTOs = x.ProtocolList.Select(d => new DeviceProDTO()
                             {
                                 DeviceChildCode = d.DeviceChildCode,
                                 DeviceDataType = d.DeviceProDataType,
@@ -76,10 +76,10 @@ namespace IxveTec.QuartzNet
                             //获取该设备的任务
                             var deviceProtocolDetails =
                                 _deviceProtocolDetailService.GetDeviceProtocolDetailsByDeviceType(x.DeviceType);
-                            var t = Assembly.Load(nameof(IxveTec));
+                            var deviceAssembly = Assembly.Load(nameof(IxveTec));
                             var device = Activator.CreateInstance(
-                                t.GetType($"{nameof(IxveTec)}.{x.DeviceType}"),
-                                obj, deviceProDTODTOs, deviceProtocolDetails, x.DeviceCode, x.DeviceName);
+                                deviceAssembly.GetType($"{nameof(IxveTec)}.{x.DeviceType}"),
+                                communicator, deviceProDTOs, deviceProtocolDetails, x.DeviceCode, x.DeviceName);
                             x.Device = (IDevice)device;
                             Storage.Devices.Add((IDevice)device);
                         }
