@@ -28,8 +28,7 @@ namespace IxveTec
                 //这里才是开始执行数据
                 await func.Invoke();
                 stringBuilder.AppendLine($"【{System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")}】【执行成功】");
-                var x = context.JobDetail.JobDataMap;
-                stringBuilder.AppendLine(x.Get("JobParams")?.ToString());
+                stringBuilder.AppendLine(context.JobDetail.JobDataMap.Get("JobParams")?.ToString());
                 WriteInfo(taskGroup, stringBuilder.ToString());
             }
             catch (System.Exception ex)
@@ -50,10 +49,10 @@ namespace IxveTec
         {
             if (AppSettings.Get("LogDeubgEnable").ObjToBool())
             {
-                StringBuilder mapPaths = new StringBuilder(msg);
-                mapPaths.Append(Environment.NewLine);
-                mapPaths.Append(Environment.NewLine);
-                QuartzLogger.WriteLogToFile($"Debug_{fileName}", mapPaths.ToString());
+                StringBuilder builder = new StringBuilder(msg);
+                builder.Append(Environment.NewLine);
+                builder.Append(Environment.NewLine);
+                QuartzLogger.WriteLogToFile($"Debug_{fileName}", builder.ToString());
             }
         }
 
@@ -62,10 +61,10 @@ namespace IxveTec
         /// </summary>
         public void WriteInfo(string fileName, string msg)
         {
-            StringBuilder mapPaths = new StringBuilder(msg);
-            mapPaths.Append(Environment.NewLine);
-            mapPaths.Append(Environment.NewLine);
-            QuartzLogger.WriteLogToFile($"Info_{fileName}", mapPaths.ToString());
+            StringBuilder builder = new StringBuilder(msg);
+            builder.Append(Environment.NewLine);
+            builder.Append(Environment.NewLine);
+            QuartzLogger.WriteLogToFile($"Info_{fileName}", builder.ToString());
         }
 
         /// <summary>
@@ -73,10 +72,10 @@ namespace IxveTec
         /// </summary>
         public void WriteError(string fileName, string msg)
         {
-            StringBuilder mapPaths = new StringBuilder(msg);
-            mapPaths.Append(Environment.NewLine);
-            mapPaths.Append(Environment.NewLine);
-            QuartzLogger.WriteLogToFile($"Error_{fileName}", mapPaths.ToString());
+            StringBuilder builder = new StringBuilder(msg);
+            builder.Append(Environment.NewLine);
+            builder.Append(Environment.NewLine);
+            QuartzLogger.WriteLogToFile($"Error_{fileName}", builder.ToString());
         }
 
         /// <summary>
