@@ -87,7 +87,7 @@ namespace IxveTec.Elevator
                         }
                         else
                         {
-                            var isNotNull = Communicator.ReadAsObj(needreadData.DeviceProAddress, needreadData.DeviceDataType);
+                            Communicator.ReadAsObj(needreadData.DeviceProAddress, needreadData.DeviceDataType);
                             _isConnected = true;
                         }
                     }
@@ -232,8 +232,8 @@ namespace IxveTec.Elevator
                 {
                     var readStatus = Communicator.ReadAsObj(devicePros[i].DeviceProAddress, devicePros[i].DeviceDataType);
 
-                    var enumType = _deviceProtocolDetailDTOs.FirstOrDefault(x => x.DeviceProParamName == devicePros[i].DeviceProParamName);
-                    if (enumType == null) throw new Exception();
+                    var deviceProtocolDetail = _deviceProtocolDetailDTOs.FirstOrDefault(x => x.DeviceProParamName == devicePros[i].DeviceProParamName);
+                    if (deviceProtocolDetail == null) throw new Exception();
                     if (_deviceProtocolDetailDTOs.FirstOrDefault(x => x.DeviceProParamName == devicePros[i].DeviceProParamName && x.ProtocalDetailValue.Equals(readStatus.ToString())) != null)
                         return true;
                 }
