@@ -18,7 +18,7 @@ namespace IxveTec
         #region 属性
         private BaseCommunicator _communicator;
         /// <summary>
-        /// DEVPTOTOC实例
+        /// 设备协议信息实例
         /// </summary>
         private readonly List<DeviceProDTO> _deviceProDTOs;
         /// <summary>
@@ -46,7 +46,7 @@ namespace IxveTec
             get { return _communicator; }
         }
         /// <summary>
-        /// 获取DEVPROTOC实例
+        /// 获取设备协议信息实例
         /// </summary>
         public List<DeviceProDTO> DeviceProDTOs
         {
