@@ -20,7 +20,6 @@ namespace IxveTec.DeviceBase
             ushort total = 0;
             foreach (var property in GetType().GetProperties().Where(x => x.CanWrite).ToArray())
             {
-                var val = property.GetValue(this);
                 var type = Type.GetTypeCode(property.PropertyType);
                 switch (type)
                 {
