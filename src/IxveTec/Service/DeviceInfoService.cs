@@ -35,9 +35,8 @@ namespace IxveTec.Service
         public async Task<List<DeviceInfoDTO>> QueryDeviceProInfos()
         {
 
-            List<Dt_DeviceInfo> devicePros = await Db.Queryable<Dt_DeviceInfo>().Where(x => x.DeviceStatus == "1").Includes(x => x.ProtocolList).ToListAsync();
-            List<DeviceInfoDTO> deviceProInfoDTOs = _mapper.Map<List<DeviceInfoDTO>>(devicePros);
-            return deviceProInfoDTOs;
+            List<Dt_DeviceInfo> deviceInfos = await Db.Queryable<Dt_DeviceInfo>().Where(x => x.DeviceStatus == "1").Includes(x => x.ProtocolList).ToListAsync();
+            return _mapper.Map<List<DeviceInfoDTO>>(deviceInfos);
         }
     }
 }

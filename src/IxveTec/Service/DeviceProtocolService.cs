@@ -70,9 +70,7 @@ namespace IxveTec.Service
 
         public override WebResponseContent AddData(SaveModel saveModel)
         {
-            WebResponseContent responseContent = new WebResponseContent();
-            responseContent = base.AddData(saveModel);
-            return responseContent;
+            return base.AddData(saveModel);
         }
     }
 }
