@@ -45,15 +45,15 @@ namespace IxveTec.Seed
                         {
                             List<Dictionary<string, object>> list = new List<Dictionary<string, object>>();
                             List<string> columnNames = dbContext.Db.DbMaintenance.GetColumnInfosByTableName(t.Name, false).Select(x => x.DbColumnName).ToList();//获取数据表的列名
-                            var ColumnName = t.GetProperties().Where(x => columnNames.Contains(x.Name)).ToList();
+                            var columnProperties = t.GetProperties().Where(x => columnNames.Contains(x.Name)).ToList();
                             t.GetProperties().FirstOrDefault(x => !columnNames.Contains(x.Name));
 
                             for (var i = 0; i < data.Count; i++)
                             {
                                 Dictionary<string, object> item = new Dictionary<string, object>();
-                                for (var j = 0; j < ColumnName.Count; j++)
+                                for (var j = 0; j < columnProperties.Count; j++)
                                 {
-                                    PropertyInfo info = ColumnName[j];
+                                    PropertyInfo info = columnProperties[j];
                                     SugarColumn sugarColumn = info.GetCustomAttribute<SugarColumn>();
                                     if (sugarColumn != null && sugarColumn.IsIgnore == false)
                                     {
