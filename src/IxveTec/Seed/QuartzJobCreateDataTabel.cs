@@ -46,7 +46,6 @@ namespace IxveTec.Seed
                             List<Dictionary<string, object>> list = new List<Dictionary<string, object>>();
                             List<string> columnNames = dbContext.Db.DbMaintenance.GetColumnInfosByTableName(t.Name, false).Select(x => x.DbColumnName).ToList();//获取数据表的列名
                             var columnProperties = t.GetProperties().Where(x => columnNames.Contains(x.Name)).ToList();
-                            t.GetProperties().FirstOrDefault(x => !columnNames.Contains(x.Name));
 
                             for (var i = 0; i < data.Count; i++)
                             {
